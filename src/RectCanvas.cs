@@ -1,4 +1,3 @@
-using IdLib;
 using NLog;
 using System;
 using System.Collections.Generic;

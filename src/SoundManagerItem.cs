@@ -5,7 +5,7 @@ using System.Text;
 using System.Xml.Serialization;
 using NLog;
 using WpfGameLib;
-using IdLibrary;
+using static WpfGameLib.IdLibrary;
 
 namespace WpfGameLib
 {
@@ -25,6 +25,7 @@ namespace WpfGameLib
         public String NameValue { get => mName; set => mName = value; }
         public bool IsPlayingValue { get => mIsPlaying; set => mIsPlaying = value; }
         public SoundType SoundTypeValue { get => mSoundType; set => mSoundType = value; }
+        [XmlIgnore]
         public SoundPlayer WavValue { get => mWav; set => mWav = value; }
         public Int32 MpgValue { get => mMpg; set => mMpg = value; }
 

@@ -6,7 +6,7 @@ using System.Media;
 using System.Text;
 using System.Xml.Serialization;
 
-using IdLibrary;
+using static WpfGameLib.IdLibrary;
 using NLog;
 
 namespace WpfGameLib
