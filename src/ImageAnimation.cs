@@ -113,7 +113,7 @@ namespace WpfGameLib {
         // it logs and returns without removing anything.
         lItem.SetTag();
         // The shared frame animation starts on every image at once.
-        if(mAnimation != null)
+        if(mAnimation != null && lItem.mImage != null)
           lItem.mImage.BeginAnimation(Image.SourceProperty, mAnimation);
         // A move runs only when its start value was given.
         if(lItem.mDoubleAnimationX != null && lItem.mFromX.HasValue)
@@ -129,7 +129,7 @@ namespace WpfGameLib {
     public void StopAnimation() {
       // Passing null removes the animation, and the property falls back to its base value.
       foreach(ImageMoveItem lItem in mSeqImages) {
-        if(mAnimation != null)
+        if(mAnimation != null && lItem.mImage != null)
           lItem.mImage.BeginAnimation(Image.SourceProperty, null);
         if(lItem.mDoubleAnimationX != null)
           lItem.BeginAnimation(Canvas.LeftProperty, null);
