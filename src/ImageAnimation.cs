@@ -112,9 +112,11 @@ namespace WpfGameLib {
         // SequenceImageCompleted requires each element's Tag to be the element itself. Otherwise
         // it logs and returns without removing anything.
         lItem.SetTag();
-        // The shared frame animation starts on every image at once.
+        // The shared frame animation starts on every image at once, each image on its own clock.
         if(mAnimation != null && lItem.mImage != null)
-          lItem.mImage.BeginAnimation(Image.SourceProperty, mAnimation);
+          lItem.BeginFrames(mAnimation);
+        // The item ends with the last of its moves begun here.
+        lItem.mMovesRunning = (lItem.mFromX.HasValue ? 1 : 0) + (lItem.mFromY.HasValue ? 1 : 0);
         // A move runs only when its start value was given.
         if(lItem.mDoubleAnimationX != null && lItem.mFromX.HasValue)
           lItem.BeginAnimation(Canvas.LeftProperty, lItem.mDoubleAnimationX);
@@ -146,7 +148,7 @@ namespace WpfGameLib {
       mSeqImages.Add(new ImageMoveItem(aField, aField.Name, null, null, null, null, new Duration(System.TimeSpan.FromSeconds(10.0)), SequenceImageCompleted));
       aField.Tag = aField; // for identification when it completes
       // Unlike AddImage, this starts the frames at once. Its move animations are not started here.
-      aField.BeginAnimation(Image.SourceProperty, mAnimation);
+      mSeqImages[mSeqImages.Count - 1].BeginFrames(mAnimation);
     }
 
     // ======================================================
@@ -156,7 +158,7 @@ namespace WpfGameLib {
       // finds unique animation object for this field
       mSeqImages.Add(new ImageMoveItem(aField, aField.Name, aFromX, aToX, aFromY, aToY, aDuration, SequenceImageCompleted));
       aField.Tag = aField; // for identification when it completes
-      aField.BeginAnimation(Image.SourceProperty, mAnimation);
+      mSeqImages[mSeqImages.Count - 1].BeginFrames(mAnimation);
     }
 
     // ======================================================
@@ -169,8 +171,14 @@ namespace WpfGameLib {
       object lTag;
       string lImageName;
       ImageMoveItem lItemFound;
-      if(mSeqImages[0].mImage != null) {
-        lTag = mSeqImages[0].mImage.Tag;
+      // The sender is the item itself for a move, or the image's own clock for its frames.
+      ImageMoveItem lSender = mSeqImages.Find(x => x == sender || x.mFrameClock == sender);
+      if(lSender == sender)
+        --lSender.mMovesRunning;
+      // An item ends with its last move, or with its frames when none of its moves runs.
+      if(lSender != null && lSender.mMovesRunning > 0) return;
+      if(lSender?.mImage != null) {
+        lTag = lSender.mImage.Tag;
         // prevent multiple animations from interacting, see if this image already callback already happened
         lImage = lTag as Image;
         if(lImage == null) {
@@ -181,8 +189,8 @@ namespace WpfGameLib {
         // Matches by reference, not by name.
         lItemFound = mSeqImages.Find(x => x.mImage == lImage);
       }
-      else if(mSeqImages[0].mShape != null) {
-        lTag = mSeqImages[0].mShape.Tag;
+      else if(lSender?.mShape != null) {
+        lTag = lSender.mShape.Tag;
         // prevent multiple animations from interacting, see if this image already callback already happened
         Rectangle lRect = lTag as Rectangle;
         if(lRect == null) {
@@ -236,6 +244,8 @@ namespace WpfGameLib {
     public double? mFromY;
     public double? mToY;
     public DoubleAnimation mDoubleAnimationY;
+    public AnimationClock mFrameClock;
+    public int mMovesRunning;
 
     /// <summary>
     /// An image takes precedence over a shape. With neither set, nothing happens.
@@ -245,6 +255,15 @@ namespace WpfGameLib {
         mImage.BeginAnimation(aProperty, aTimeLine);
       else if(mShape != null)
         mShape.BeginAnimation(aProperty, aTimeLine);
+    }
+
+    /// <summary>
+    /// Gives the image its own clock of the shared frame animation; that clock is the sender of
+    /// the animation's Completed for this image.
+    /// </summary>
+    public void BeginFrames(AnimationTimeline aFrames) {
+      mFrameClock = aFrames.CreateClock();
+      mImage.ApplyAnimationClock(Image.SourceProperty, mFrameClock);
     }
 
     public void SetTag() {
@@ -283,7 +302,7 @@ namespace WpfGameLib {
 
     /// <summary>
     /// Both animations are always created, even with null From/To, and both report to the handler.
-    /// An item that moves on both axes can raise completion twice.
+    /// An item that moves on both axes raises completion twice; the handler waits for both.
     /// </summary>
     private void SetupDoubleAnimation(double? aFromX, double? aToX, double? aFromY, double? aToY, Duration aDuration, System.Action<object, System.EventArgs> sequenceImageCompleted) {
       // translation
@@ -294,7 +313,8 @@ namespace WpfGameLib {
         AutoReverse = false,
         FillBehavior = FillBehavior.Stop // need this else animation will magically restart after once completed
       };
-      mDoubleAnimationX.Completed += new System.EventHandler(sequenceImageCompleted);
+      // The item is the sender, so the handler knows whose move completed.
+      mDoubleAnimationX.Completed += (s, e) => sequenceImageCompleted(this, e);
       mDoubleAnimationY = new DoubleAnimation {
         From = aFromY,
         To = aToY,
@@ -302,7 +322,7 @@ namespace WpfGameLib {
         AutoReverse = false,
         FillBehavior = FillBehavior.Stop    // need this else animation will magically restart after once completed
       };
-      mDoubleAnimationY.Completed += new System.EventHandler(sequenceImageCompleted);
+      mDoubleAnimationY.Completed += (s, e) => sequenceImageCompleted(this, e);
     }
 
     public ImageMoveItem(Shape aShape, string aName, double? aFromX, double? aToX, double? aFromY, double? aToY, Duration aDuration, System.Action<object, System.EventArgs> sequenceImageCompleted) {

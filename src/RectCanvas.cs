@@ -114,8 +114,9 @@ namespace WpfGameLib
                 aErrmsg = "null line passed";
                 return false;
             }
-            // Duplicate check by name prefix, as for shapes.
-            Image inuse = this.FindImage(aImage.Name, true);
+            // Duplicate check by name prefix, as for shapes. An unnamed image would prefix-match
+            // every image, so it is not checked.
+            Image inuse = !string.IsNullOrEmpty(aImage.Name) ? this.FindImage(aImage.Name, true) : null;
             if (inuse != null)
             {
                 aErrmsg = "Image '" + aImage.Name + "' already on canvas";

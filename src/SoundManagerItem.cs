@@ -194,9 +194,10 @@ namespace WpfGameLib
 
             try
             {
-                StreamWriter sw = new StreamWriter(fileName);
-                sw.Write(this.ToXML());
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(fileName))
+                {
+                    sw.Write(this.ToXML());
+                }
             }
             catch (Exception e)
             {

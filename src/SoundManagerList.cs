@@ -314,9 +314,10 @@ namespace WpfGameLib
 
             try
             {
-                StreamWriter sw = new StreamWriter(fileName);
-                sw.Write(this.ToXML());
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(fileName))
+                {
+                    sw.Write(this.ToXML());
+                }
             }
             catch (Exception e)
             {
@@ -545,7 +546,8 @@ namespace WpfGameLib
             return (aErrmsgs.Count < 1);
         }
         /// <summary>
-        /// Only SOUNDPLAYER items have a player to stop, but every item's playing flag is cleared.
+        /// Only SOUNDPLAYER items have a player to stop, and one read back from XML has none; every
+        /// item's playing flag is cleared.
         /// </summary>
         public void StopAllSounds()
         {
@@ -553,7 +555,7 @@ namespace WpfGameLib
             {
                 if (temp.SoundTypeValue == SoundManagerItem.SoundType.SOUNDPLAYER)
                 {
-                    temp.WavValue.Stop();
+                    temp.WavValue?.Stop();
                 }
                 temp.IsPlayingValue = false;
             }

@@ -95,6 +95,12 @@ public class SpriteAnimatedProperty
 
     private void SequenceImageCompleted(object sender, EventArgs e)
         {
+        // A hold-end animation keeps its end value: it becomes the base value before End.
+        if (mAnimation.FillBehavior == FillBehavior.HoldEnd)
+            {
+            if (mCanvasImage != null) mCanvasImage.SetValue(mDp, mCanvasImage.GetValue(mDp));
+            if (mShape != null) mShape.SetValue(mDp, mShape.GetValue(mDp));
+            }
         End();
         if (mSeqEndAction!=null)
             mSeqEndAction(mSeqEndArg);

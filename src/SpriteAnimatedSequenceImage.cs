@@ -148,10 +148,9 @@ namespace WpfGameLib
             mSeqEndArg = aEndArg;
             if (mStarAnimation != null)
                 {
-                // This replaces the "keyframe" routing set in the constructor: from here on the
-                // sheet animation calls the caller's action directly and skips the active-count
-                // check.
-                mStarAnimation.SetEnding(aSeqEndAction, aEndArg);
+                // The sheet animation keeps its "keyframe" routing through ActionOnEnding, so its
+                // end is held back while any property animation is still ACTIVE.
+                mStarAnimation.SetEnding(ActionOnEnding, "keyframe");
                 }
             }
 
@@ -274,7 +273,7 @@ namespace WpfGameLib
 
         /// <summary>
         /// Replaces the sheet frames without calling SetEnding, so this animation has no "keyframe"
-        /// routing back to ActionOnEnding.
+        /// routing back to ActionOnEnding until SetEnding or BeginKeyFrameAnimation gives it one.
         /// </summary>
         public bool SetKeyFrameAnimation(string aSheetPath, int aSheetRows, int aSheetCols,
 			TimeSpan aTotalDuration,
@@ -331,10 +330,10 @@ namespace WpfGameLib
         public void BeginKeyFrameAnimation(Image aSequence)
             {
             // Starts only when the sheet animation holds no target images yet, so a second call
-            // while it is playing does nothing. Throws if no sheet animation was set up.
-            if (mStarAnimation.GetCount()<1 && aSequence != null)
+            // while it is playing does nothing, and so does a sprite with no sheet animation.
+            if (mStarAnimation != null && mStarAnimation.GetCount()<1 && aSequence != null)
                 {
-                mStarAnimation.InitAnimation(mSeqEndAction, mSeqEndArg);
+                mStarAnimation.InitAnimation(ActionOnEnding, "keyframe");
                 mStarAnimation.AddImage(aSequence);
                 mStarAnimation.PlayAnimation();
                 }
@@ -342,9 +341,9 @@ namespace WpfGameLib
 
         public void BeginKeyFrameAnimations(List<Image> aSequence)
             {
-            if (mStarAnimation.GetCount()<1 && aSequence != null && aSequence.Count>0)
+            if (mStarAnimation != null && mStarAnimation.GetCount()<1 && aSequence != null && aSequence.Count>0)
                 {
-                mStarAnimation.InitAnimation(mSeqEndAction, mSeqEndArg);
+                mStarAnimation.InitAnimation(ActionOnEnding, "keyframe");
                 foreach (Image im in aSequence) mStarAnimation.AddImage(im);
                 mStarAnimation.PlayAnimation();
                 }
@@ -472,9 +471,11 @@ namespace WpfGameLib
                 ell.Name = aHeader + "_" + NextId;
                 return ell;
                 }
-            // Shapes other than Line, Rectangle and Ellipse give null, which AddShapeToCanvas then
-            // dereferences.
-            return null;
+            // Other shapes, such as Polygon and Path, are copied the same way.
+            Shape other = RectCanvas.Clone(aShape);
+            other.Tag = ++NextId;
+            other.Name = aHeader + "_" + NextId;
+            return other;
             }
 
         private Label CreatedTaggedLabel(String aHeader, Label aLabel)

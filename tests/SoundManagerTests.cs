@@ -149,6 +149,15 @@ namespace WpfGameLib.Tests
             Assert.True(list.StartSound("two"));
             list.StopAllSounds();
             Assert.Equal(-1, list.FindIsPlaying(true));
+
+            // A list read back from XML has no players; stopping all still clears the flags.
+            string path = Path.GetTempFileName();
+            Assert.True(list.StartSound("two"));
+            Assert.True(list.WriteFile(path));
+            SoundManagerList read = new SoundManagerList();
+            Assert.True(read.ReadFile(path));
+            read.StopAllSounds();
+            Assert.Equal(-1, read.FindIsPlaying(true));
         }
     }
 }
