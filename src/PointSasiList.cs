@@ -13,24 +13,24 @@ namespace WpfGameLib
         /// Parallel lists: index i of the images pairs with index i of the locations. Count reads
         /// the locations.
         /// </summary>
-        List<SpriteAnimatedSequenceImage> mGlowCraterImages;
-        List<Point> mGlowCrater1AbsoluteLocations;
+        List<SpriteAnimatedSequenceImage> mSasiImages;
+        List<Point> mAbsoluteLocations;
 
         public int Count
         {
-            get { return mGlowCrater1AbsoluteLocations.Count; }
+            get { return mAbsoluteLocations.Count; }
         }
 
         public PointSasiList()
         {
-            mGlowCraterImages = new List<SpriteAnimatedSequenceImage>();
-            mGlowCrater1AbsoluteLocations = new List<Point>();
+            mSasiImages = new List<SpriteAnimatedSequenceImage>();
+            mAbsoluteLocations = new List<Point>();
         }
 
         public void Clear()
         {
-            mGlowCraterImages.Clear();
-            mGlowCrater1AbsoluteLocations.Clear();
+            mSasiImages.Clear();
+            mAbsoluteLocations.Clear();
         }
 
         /// <summary>
@@ -38,9 +38,9 @@ namespace WpfGameLib
         /// </summary>
         public void AdjustPositionFromMap(RectCanvas gc)
         {
-            for (int iT = 0; iT < mGlowCrater1AbsoluteLocations.Count; ++iT)
+            for (int iT = 0; iT < mAbsoluteLocations.Count; ++iT)
             {
-                gc.AdjustPositionFromMap(mGlowCraterImages[iT], mGlowCrater1AbsoluteLocations[iT]);
+                gc.AdjustPositionFromMap(mSasiImages[iT], mAbsoluteLocations[iT]);
             }
         }
 
@@ -52,8 +52,8 @@ namespace WpfGameLib
         public bool AddPointSasi(RectCanvas gc, Point aPt, SpriteAnimatedSequenceImage aSasi, String aName, out String aErrmsg)
         {
             aErrmsg = null;
-            mGlowCrater1AbsoluteLocations.Add(aPt);
-            mGlowCraterImages.Add(aSasi);
+            mAbsoluteLocations.Add(aPt);
+            mSasiImages.Add(aSasi);
             Point lV = RectCanvas.AdjustPositionFromMap(new Point(aPt.X, aPt.Y));
             if (!aSasi.AddAnimationToCanvas(gc, aName, lV.X, lV.Y, null, out aErrmsg))
             {
@@ -68,9 +68,9 @@ namespace WpfGameLib
         /// </summary>
         public void RemoveAllFromCanvas(RectCanvas gc)
         {
-            foreach (SpriteAnimatedSequenceImage lTsr in mGlowCraterImages)
+            foreach (SpriteAnimatedSequenceImage lSasi in mSasiImages)
             {
-                gc.RemoveSasi(lTsr);
+                gc.RemoveSasi(lSasi);
             }
             Clear();
         }

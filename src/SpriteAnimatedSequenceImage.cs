@@ -22,11 +22,11 @@ namespace WpfGameLib
 		{
         private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
         private static int NextId = 0;
-		private List<BitmapImage> mStarImages;
+		private List<BitmapImage> mSheetImages;
 
-		private Image mStarImg;
-        private BitmapImage mStarBitmapImg;
-		private ImageAnimation mStarAnimation;
+		private Image mImage;
+        private BitmapImage mBitmapImage;
+		private ImageAnimation mSheetAnimation;
 
         public SpriteAnimatedProperty.AnimStates Active;
         private List<SpriteAnimatedProperty> mSapList;
@@ -42,19 +42,19 @@ namespace WpfGameLib
 			TimeSpan aTotalDuration, int aMsPerFrame,
 			int aNumRepeats, bool aAutoReverse)
 		    {
-		    mStarImages = WglUtility.CreateImageList(aSheetPath, aSheetRows, aSheetCols);
-		    mStarAnimation = new ImageAnimation(mStarImages, aTotalDuration, aMsPerFrame, aNumRepeats, aAutoReverse);
+		    mSheetImages = WglUtility.CreateImageList(aSheetPath, aSheetRows, aSheetCols);
+		    mSheetAnimation = new ImageAnimation(mSheetImages, aTotalDuration, aMsPerFrame, aNumRepeats, aAutoReverse);
             // The sheet animation's end also goes through ActionOnEnding, so it is held back while
             // any property animation is still ACTIVE.
-            mStarAnimation.SetEnding(ActionOnEnding, "keyframe");
+            mSheetAnimation.SetEnding(ActionOnEnding, "keyframe");
             mShape = null;
             mLabel = null;
             
             Name = aName;
             TaggedName = null;
             Active = SpriteAnimatedProperty.AnimStates.ACTIVE;
-            mStarBitmapImg = WglUtility.BitmapImageFromSource(aFirstImagePath);
-            mStarImg = null;
+            mBitmapImage = WglUtility.BitmapImageFromSource(aFirstImagePath);
+            mImage = null;
             mSapList = new List<SpriteAnimatedProperty>();
             }
 
@@ -62,8 +62,8 @@ namespace WpfGameLib
             {
             if (mShape != null) return mShape.Width;
             else if (mLabel != null) return mLabel.Width;
-            else if (mStarImg != null) return mStarImg.Width;
-            else if (mStarBitmapImg != null) return mStarBitmapImg.Width;
+            else if (mImage != null) return mImage.Width;
+            else if (mBitmapImage != null) return mBitmapImage.Width;
             else return 0;
             }
 
@@ -71,8 +71,8 @@ namespace WpfGameLib
             {
             if (mShape != null) return mShape.Height;
             else if (mLabel != null) return mLabel.Height;
-            else if (mStarImg != null) return mStarImg.Height;
-            else if (mStarBitmapImg != null) return mStarBitmapImg.Height;
+            else if (mImage != null) return mImage.Height;
+            else if (mBitmapImage != null) return mBitmapImage.Height;
             else return 0;
             }
 
@@ -83,29 +83,29 @@ namespace WpfGameLib
 			TimeSpan aTotalDuration, int aMsPerFrame,
 			int aNumRepeats, bool aAutoReverse)
 		    {
-		    mStarImages = WglUtility.CreateImageList(aSheetPath, aSheetRows, aSheetCols);
-		    mStarAnimation = new ImageAnimation(mStarImages, aTotalDuration, aMsPerFrame, aNumRepeats, aAutoReverse);
-            mStarAnimation.SetEnding(ActionOnEnding, "keyframe");
+		    mSheetImages = WglUtility.CreateImageList(aSheetPath, aSheetRows, aSheetCols);
+		    mSheetAnimation = new ImageAnimation(mSheetImages, aTotalDuration, aMsPerFrame, aNumRepeats, aAutoReverse);
+            mSheetAnimation.SetEnding(ActionOnEnding, "keyframe");
             mShape = null;
             mLabel = null;
 
             Name = aFirstImage.Name;
             TaggedName = null;
             Active = SpriteAnimatedProperty.AnimStates.ACTIVE;
-            mStarBitmapImg = null;
-            mStarImg = aFirstImage;
+            mBitmapImage = null;
+            mImage = aFirstImage;
             mSapList = new List<SpriteAnimatedProperty>();
             }
 
         public SpriteAnimatedSequenceImage(string aFirstImagePath, string aName)
             {//static image (cf. animated image)
-            mStarBitmapImg = WglUtility.BitmapImageFromSource(aFirstImagePath);
-            mStarImg = CreatedTaggedImage(aName, mStarBitmapImg);
-            TaggedName = mStarImg.Name;
-            mStarImages = null;
-            Name = mStarImg.Name;
+            mBitmapImage = WglUtility.BitmapImageFromSource(aFirstImagePath);
+            mImage = CreatedTaggedImage(aName, mBitmapImage);
+            TaggedName = mImage.Name;
+            mSheetImages = null;
+            Name = mImage.Name;
             Active = SpriteAnimatedProperty.AnimStates.ACTIVE;
-            mStarAnimation = null;
+            mSheetAnimation = null;
 
             mShape = null;
             mLabel = null;
@@ -120,10 +120,10 @@ namespace WpfGameLib
             TaggedName = null;
             Active = SpriteAnimatedProperty.AnimStates.ACTIVE;
 
-            mStarBitmapImg = null;
-            mStarImg = null;
-            mStarImages = null;
-            mStarAnimation = null;
+            mBitmapImage = null;
+            mImage = null;
+            mSheetImages = null;
+            mSheetAnimation = null;
             mSapList = new List<SpriteAnimatedProperty>();
             }
 
@@ -135,10 +135,10 @@ namespace WpfGameLib
             Active = SpriteAnimatedProperty.AnimStates.ACTIVE;
             TaggedName = null;
 
-            mStarBitmapImg = null;
-            mStarImg = null;
-            mStarImages = null;
-            mStarAnimation = null;
+            mBitmapImage = null;
+            mImage = null;
+            mSheetImages = null;
+            mSheetAnimation = null;
             mSapList = new List<SpriteAnimatedProperty>();
             }
 
@@ -146,11 +146,11 @@ namespace WpfGameLib
             {
             mSeqEndAction = aSeqEndAction;
             mSeqEndArg = aEndArg;
-            if (mStarAnimation != null)
+            if (mSheetAnimation != null)
                 {
                 // The sheet animation keeps its "keyframe" routing through ActionOnEnding, so its
                 // end is held back while any property animation is still ACTIVE.
-                mStarAnimation.SetEnding(ActionOnEnding, "keyframe");
+                mSheetAnimation.SetEnding(ActionOnEnding, "keyframe");
                 }
             }
 
@@ -235,12 +235,12 @@ namespace WpfGameLib
                 }
             }
 
-        public void BeginDoubleAnimation(Image rstar)
+        public void BeginDoubleAnimation(Image aImage)
             {
             foreach (SpriteAnimatedProperty sap in mSapList)
                 {
                 logger.Debug("BeginDoubleAnimation(Image):1: Active=" + sap.Active);
-                sap.Begin(rstar);
+                sap.Begin(aImage);
                 }
             }
 
@@ -279,16 +279,16 @@ namespace WpfGameLib
 			TimeSpan aTotalDuration,
 			int aMsPerFrame, int aNumRepeats, bool aAutoReverse)
 		    {
-		    mStarImages = WglUtility.CreateImageList(aSheetPath, aSheetRows, aSheetCols);
-		    mStarAnimation = new ImageAnimation(mStarImages, aTotalDuration, aMsPerFrame, aNumRepeats, aAutoReverse);
+		    mSheetImages = WglUtility.CreateImageList(aSheetPath, aSheetRows, aSheetCols);
+		    mSheetAnimation = new ImageAnimation(mSheetImages, aTotalDuration, aMsPerFrame, aNumRepeats, aAutoReverse);
 		    return true;
             }
 
         public void ClearKeyFrameAnimation()
             {
-            if (mStarAnimation != null) mStarAnimation.StopAnimation();
-            mStarImages = null;
-            mStarAnimation = null;
+            if (mSheetAnimation != null) mSheetAnimation.StopAnimation();
+            mSheetImages = null;
+            mSheetAnimation = null;
             }
 
 
@@ -317,35 +317,35 @@ namespace WpfGameLib
 
         public void BeginKeyFrameAnimation(RectCanvas aCanvas, string aStartOfName)
             {
-            Image thisSasi = aCanvas.FindImage(aStartOfName, true);
-            if (thisSasi != null) BeginKeyFrameAnimation(thisSasi);
+            Image image = aCanvas.FindImage(aStartOfName, true);
+            if (image != null) BeginKeyFrameAnimation(image);
             }
 
         public void BeginKeyFrameAnimation(RectCanvas aCanvas)
             {
-            Image thisSasi = aCanvas.FindImage(TaggedName, true);
-            if (thisSasi != null) BeginKeyFrameAnimation(thisSasi);
+            Image image = aCanvas.FindImage(TaggedName, true);
+            if (image != null) BeginKeyFrameAnimation(image);
             }
 
         public void BeginKeyFrameAnimation(Image aSequence)
             {
             // Starts only when the sheet animation holds no target images yet, so a second call
             // while it is playing does nothing, and so does a sprite with no sheet animation.
-            if (mStarAnimation != null && mStarAnimation.GetCount()<1 && aSequence != null)
+            if (mSheetAnimation != null && mSheetAnimation.GetCount()<1 && aSequence != null)
                 {
-                mStarAnimation.InitAnimation(ActionOnEnding, "keyframe");
-                mStarAnimation.AddImage(aSequence);
-                mStarAnimation.PlayAnimation();
+                mSheetAnimation.InitAnimation(ActionOnEnding, "keyframe");
+                mSheetAnimation.AddImage(aSequence);
+                mSheetAnimation.PlayAnimation();
                 }
             }
 
         public void BeginKeyFrameAnimations(List<Image> aSequence)
             {
-            if (mStarAnimation != null && mStarAnimation.GetCount()<1 && aSequence != null && aSequence.Count>0)
+            if (mSheetAnimation != null && mSheetAnimation.GetCount()<1 && aSequence != null && aSequence.Count>0)
                 {
-                mStarAnimation.InitAnimation(ActionOnEnding, "keyframe");
-                foreach (Image im in aSequence) mStarAnimation.AddImage(im);
-                mStarAnimation.PlayAnimation();
+                mSheetAnimation.InitAnimation(ActionOnEnding, "keyframe");
+                foreach (Image im in aSequence) mSheetAnimation.AddImage(im);
+                mSheetAnimation.PlayAnimation();
                 }
             }
 
@@ -353,7 +353,7 @@ namespace WpfGameLib
             {
             // Images win over shapes and labels; a static image or sheet sprite always takes this
             // path.
-            if (mStarBitmapImg != null || mStarImg != null)
+            if (mBitmapImage != null || mImage != null)
                 {
                 //image is animated (from multiple images), append this latest image to the animation
                 return AddImageToCanvas(gc, aHeader, aX, aY, aZLevel, out errmsg);
@@ -397,13 +397,13 @@ namespace WpfGameLib
 
         private bool AddImageToCanvas(RectCanvas gc, String aHeader, double aX, double aY, int? aZLevel, out String errmsg)
             {
-            Image clone = mStarBitmapImg != null ? CreatedTaggedImage(aHeader, mStarBitmapImg) : CreatedTaggedImage(aHeader, mStarImg);
+            Image clone = mBitmapImage != null ? CreatedTaggedImage(aHeader, mBitmapImage) : CreatedTaggedImage(aHeader, mImage);
             TaggedName = clone.Name;
-            if (mStarAnimation != null)
+            if (mSheetAnimation != null)
                 {
                 // The clone is appended before the canvas add, so it joins the sheet animation
                 // even when the add then fails.
-                mStarAnimation.AppendAnimation(clone);
+                mSheetAnimation.AppendAnimation(clone);
                 }
             Image alreadyAdded = gc.FindImage(TaggedName, true);
             if (alreadyAdded != null) gc.RemoveImage(alreadyAdded);
@@ -531,9 +531,9 @@ namespace WpfGameLib
 
         public void SetRenderTransform(RectCanvas aCanvas, double aBackScaleFactor, double aBackOffsetX, double aBackOffsetY, bool aTranslateOnly)
             {
-            Rectangle vessel = aCanvas.FindRectangle(TaggedName, true);
-            if (vessel == null) return;
-            vessel.RenderTransform = WglUtility.CreateRenderTransform(vessel, aBackScaleFactor, aBackOffsetX, aBackOffsetY, aTranslateOnly);
+            Rectangle rect = aCanvas.FindRectangle(TaggedName, true);
+            if (rect == null) return;
+            rect.RenderTransform = WglUtility.CreateRenderTransform(rect, aBackScaleFactor, aBackOffsetX, aBackOffsetY, aTranslateOnly);
             }
 		}
 	}
