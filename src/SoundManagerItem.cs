@@ -4,7 +4,6 @@ using System.Media;
 using System.Text;
 using System.Xml.Serialization;
 using NLog;
-using WpfGameLib;
 using static WpfGameLib.IdLibrary;
 
 namespace WpfGameLib
@@ -124,7 +123,7 @@ namespace WpfGameLib
                 sb.Append(aIndent + aHeader + " " + this.ToString());
                 return sb.ToString();
             }
-            // MAXIMUM and up
+            // MAX, FULL and MODERATE
             sb.AppendLine(aIndent + aHeader + " SoundManagerItem (" + aDepth + "):");
             sb.AppendLine(aIndent + "    mName='" + mName + "'"
                 + ", mIsPlaying=" + mIsPlaying
@@ -243,7 +242,7 @@ namespace WpfGameLib
             logger.Info("");
             logger.Info(ME + "1:");
             SoundManagerItem tempa;
-            SoundManagerItem temp2, temp3, temp4;
+            SoundManagerItem temp2, temp3;
 
             try
             {
@@ -311,30 +310,18 @@ namespace WpfGameLib
             const String ME = "BuildSample:";
             logger.Info(ME + " aValue='" + aValue + "'");
 
-            String temps;
-            bool tempb;
-            SoundType tempt;
             SoundManagerItem tempi;
             if (aValue == 1)
             {
-                temps = "aaa";
-                tempb = true;
-                tempt = SoundType.MPG;
-                tempi = new SoundManagerItem(temps, tempb, tempt, null, -1);
+                tempi = new SoundManagerItem("aaa", true, SoundType.MPG, null, -1);
             }
            else if (aValue == 2)
             {
-                temps = "bbb";
-                tempb = false;
-                tempt = SoundType.SOUNDPLAYER;
-                tempi = new SoundManagerItem(temps, tempb, tempt, null, -1);
+                tempi = new SoundManagerItem("bbb", false, SoundType.SOUNDPLAYER, null, -1);
             }
             else if (aValue == 3)
             {
-                temps = "ccc";
-                tempb = false;
-                tempt = SoundType.MPG;
-                tempi = new SoundManagerItem(temps, tempb, tempt, null, -1);
+                tempi = new SoundManagerItem("ccc", false, SoundType.MPG, null, -1);
             }
             else
             {

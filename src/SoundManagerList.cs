@@ -234,7 +234,7 @@ namespace WpfGameLib
                     + ", item count=" + mTheList.Count + ":");
                 return sb.ToString();
             }
-            // MAXIMUM and up
+            // MAX, FULL and MODERATE
             sb.AppendLine();
             sb.AppendLine(aIndent + aHeader + " SoundManagerList. CurIdx=" + mCurIdx
                 + ", item count=" + mTheList.Count
@@ -362,7 +362,7 @@ namespace WpfGameLib
 
             SoundManagerItem temp1, temp2, temp3;
             SoundManagerList list1, list2;
-            Int32 idx, count;
+            Int32 idx;
             bool bres;
 
             try
