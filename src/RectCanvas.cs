@@ -135,13 +135,13 @@ namespace WpfGameLib
         /// </summary>
         public bool AddImageToCanvas(Canvas aCanvas, BitmapImage aImage, int aTagId, double aXPos, double aYPos, int? aZLevel, out string aErrmsg)
         {
-            Image aNewImage = new Image
+            Image newImage = new Image
             {
                 Source = aImage
             };
-            aNewImage.Tag = aTagId;
+            newImage.Tag = aTagId;
 
-            return this.AddImageToCanvas(aNewImage, aXPos, aYPos, aZLevel, out aErrmsg);
+            return this.AddImageToCanvas(newImage, aXPos, aYPos, aZLevel, out aErrmsg);
         }
 
         public bool AddShapeToCanvas(Shape aImage, double aXPos, double aYPos, int? aZlevel, out string aErrmsg)
@@ -338,9 +338,8 @@ namespace WpfGameLib
         /// </summary>
         public void RemoveLineByName(string aName)
         {
-            UIElementCollection uiColl = this.Children;
-            Line aToRemove = this.FindLine(aName);
-            if (aToRemove != null) { uiColl.Remove(aToRemove); }
+            Line toRemove = this.FindLine(aName);
+            if (toRemove != null) { this.Children.Remove(toRemove); }
         }
 
         /// <summary>
@@ -512,8 +511,8 @@ namespace WpfGameLib
         /// </summary>
         public static Rectangle CreateImageRectangle(string aPackImagesPath, string aImagePathSegment, string aPrefix, int aId)
         {
-            string aPackPath = aPackImagesPath + "/" + aImagePathSegment;
-            BitmapImage bi = new BitmapImage(new Uri(aPackPath));
+            string packPath = aPackImagesPath + "/" + aImagePathSegment;
+            BitmapImage bi = new BitmapImage(new Uri(packPath));
             return CreateImageRectangle(bi, aImagePathSegment, aPrefix, aId);
         }
 
@@ -522,17 +521,14 @@ namespace WpfGameLib
         /// </summary>
         public static Rectangle CreateImageRectangle(BitmapImage aBi, string aTag, string aPrefix, int aId)
         {
-            string aName = aPrefix + "_" + aId;
-            Rectangle rect = CreateImageRectangle(aBi, aTag, aName);
-            return rect;
+            return CreateImageRectangle(aBi, aTag, aPrefix + "_" + aId);
         }
 
 
         public static Rectangle CreateImageRectangle(string aPackPath, string aTag, string aName)
         {
             BitmapImage bi = new BitmapImage(new Uri(aPackPath));
-            Rectangle rect = CreateImageRectangle(bi, aTag, aName);
-            return rect;
+            return CreateImageRectangle(bi, aTag, aName);
         }
 
 
@@ -564,8 +560,7 @@ namespace WpfGameLib
         public static Rectangle CreateImageRectangle(Grid aGrid, string aTag, string aName)
         {
             VisualBrush vb = CreateVisualBrush(aGrid);
-            Rectangle rect = CreateImageRectangle(vb, (int)aGrid.Width, (int)aGrid.Height, aTag, aName);
-            return rect;
+            return CreateImageRectangle(vb, (int)aGrid.Width, (int)aGrid.Height, aTag, aName);
         }
 
         public static Rectangle CreateImageRectangle(VisualBrush aVb, int aWidth, int aHeight, string aTag, string aName)
@@ -708,10 +703,7 @@ namespace WpfGameLib
         /// </summary>
         public static VisualBrush CreateVisualBrush(Grid gr)
         {
-            VisualBrush vb;
-            vb = new VisualBrush();
-            vb.Visual = gr;
-            return vb;
+            return new VisualBrush(gr);
         }
 
     }

@@ -50,7 +50,7 @@ public class SpriteAnimatedProperty
 			From = aFrom, To = aTo, Duration = aDur,
 			AutoReverse = aAutoReverse, FillBehavior = aFill
 			};
-        mAnimation.Completed += SequenceImageCompleted;
+        mAnimation.Completed += AnimationCompleted;
         // A negative count means repeat forever; such an animation stays INFINITE and is never
         // counted as ACTIVE, so it never holds back a group's completion.
         if (aCount < 0)
@@ -93,7 +93,7 @@ public class SpriteAnimatedProperty
         mShape.BeginAnimation(mDp, mAnimation);
         }
 
-    private void SequenceImageCompleted(object sender, EventArgs e)
+    private void AnimationCompleted(object sender, EventArgs e)
         {
         // A hold-end animation keeps its end value: it becomes the base value before End.
         if (mAnimation.FillBehavior == FillBehavior.HoldEnd)

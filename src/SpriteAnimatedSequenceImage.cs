@@ -300,8 +300,8 @@ namespace WpfGameLib
         public static void AllowDrawComplete(RectCanvas aCanvas, Object aEndDieArg, Action<object> aEndDie1)
         {
             string errmsg;
-            Rectangle rr = new Rectangle() { Height = 1, Width = 1 };
-            SpriteAnimatedSequenceImage junkr = new SpriteAnimatedSequenceImage(rr);
+            Rectangle rect = new Rectangle() { Height = 1, Width = 1 };
+            SpriteAnimatedSequenceImage junkr = new SpriteAnimatedSequenceImage(rect);
 
             junkr.AddDoubleAnimation(1, 0, new TimeSpan(0, 0, 1), false, 1, Control.OpacityProperty, FillBehavior.Stop);
             junkr.AddShapeToCanvas(aCanvas, "junk", -5000, -5000, null, out errmsg);
@@ -480,21 +480,20 @@ namespace WpfGameLib
 
         private Label CreatedTaggedLabel(String aHeader, Label aLabel)
             {
-            Label tolabel = aLabel;
-            if (tolabel != null)
+            if (aLabel != null)
                 {
                 Label label = new Label
                     {
                         Tag = ++NextId,
                         Name = aHeader + "_" + NextId,
-                        Content = tolabel.Content,
-                        FontFamily = tolabel.FontFamily,
-                        FontSize = tolabel.FontSize,
-                        FontWeight = tolabel.FontWeight,
-                        FontStretch = tolabel.FontStretch,
-                        FontStyle = tolabel.FontStyle,
-                        Foreground = tolabel.Foreground,
-                        Background = tolabel.Background,
+                        Content = aLabel.Content,
+                        FontFamily = aLabel.FontFamily,
+                        FontSize = aLabel.FontSize,
+                        FontWeight = aLabel.FontWeight,
+                        FontStretch = aLabel.FontStretch,
+                        FontStyle = aLabel.FontStyle,
+                        Foreground = aLabel.Foreground,
+                        Background = aLabel.Background,
                     };
                 return label;
                 }
